@@ -1,0 +1,12 @@
+namespace AppodealAds.Unity.Common {
+	/// <summary>
+	/// Callbacks for banner ad load, failure, show and click events.
+	/// </summary>
+	public interface IBannerAdListener {
+		void onBannerLoaded();		
+
+		void onBannerFailedToLoad();
+        void onBannerShown();
+		void onBannerClicked();
+	}
+}

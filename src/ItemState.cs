@@ -1,0 +1,8 @@
+/// <summary>
+/// Item states: locked, opened or currently selected.
+/// </summary>
+public enum ItemState {
+	Locked,
+	Opened,
+	Selected
+}
