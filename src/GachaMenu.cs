@@ -121,8 +121,8 @@ public class GachaMenu : BaseGUIWindow
 
         int pieces = m_prizes.Length;
         this.spinning = false;
-        // This is integer division: 7 prizes give 51 degrees, not 51.43.
-        this.anglePerItem = 360 / pieces;
+        // Float division: 7 prizes give 51.43 degrees a piece.
+        this.anglePerItem = 360f / pieces;
         this.randomTime = 5;
 
         itemNumber = GetRandomPrizeIndex();
@@ -157,19 +157,20 @@ public class GachaMenu : BaseGUIWindow
         m_circle.transform.eulerAngles = new Vector3(0.0f, 0.0f, maxAngle + startAngle);
         spinning = false;
         GachaPrize prize = m_prizes[itemNumber];
+        if(prize.type == GachaPrize.Type.ShopItem)
+        {
+            // The skin is picked before it is shown, so the skin shown is the skin given. The
+            // integer Range excludes its upper bound: with 6 goods this picks 1 to 5, any skin but
+            // the first.
+            int target = UnityEngine.Random.Range(1, m_shopGoods.Length);
+            prize.value = target;
+        }
         ShowPrize(prize);
     }
 
     private void EarnPrice()
     {
         GachaPrize prize = m_prizes[itemNumber];
-        if(prize.type == GachaPrize.Type.ShopItem)
-        {
-            // The integer Range excludes its upper bound. With 6 goods this picks 1 to 4, never
-            // the first or last item.
-            int target = UnityEngine.Random.Range(1, m_shopGoods.Length - 1);
-            prize.value = target;
-        }
         PrizeEarned(prize);
         canSpin = false;
         m_cooldownText.gameObject.SetActive(true);

@@ -25,7 +25,7 @@ public class GetMoneyButtonControll : MonoBehaviour {
 
     private void OnEnable()
     {
-        if (_adsManger.RewardVideoLoaded()) { }
+        SwitchEnable(_adsManger.RewardVideoLoaded());
     }
 
     private void SwitchEnable(bool enabled)

@@ -30,7 +30,8 @@ public class PushNotificationManager : MonoBehaviour
             switch (not.repeatInterval)
             {
                 case PushNotificationSettings.Notification.RepeatType.None:
-                    repeatInterval = (int)(new TimeSpan(999999,0,0,0)).TotalSeconds;
+                    // The largest interval an int holds, about 68 years, stands for never.
+                    repeatInterval = int.MaxValue;
                     break;
                 case PushNotificationSettings.Notification.RepeatType.Day:
                     repeatInterval = (int)(new TimeSpan(1, 0, 0, 0)).TotalSeconds;

@@ -118,6 +118,11 @@ public class SocialHelper : Singleton<SocialHelper>
         {
             return;
         }
+
+        Social.ReportProgress(achievementId, 100.0, success =>
+        {
+            Debug.LogFormat("Unlock achievement {0} result: {1}", achievementId, success);
+        });
     }
 
     IAchievement FindAchievement(string achievementId)

@@ -124,8 +124,14 @@ public static class SoundManager
             return;
         }
 
-        // The dictionary indexer throws for an unknown link, and stopped links are never removed.
-        SoundEntity soundEntity = sourceLinks[link.Value];
+        // A stopped link is forgotten, so stopping it again cannot stop a later sound on the reused
+        // source; an unknown link does nothing.
+        SoundEntity soundEntity;
+        if (!sourceLinks.TryGetValue(link.Value, out soundEntity))
+        {
+            return;
+        }
+        sourceLinks.Remove(link.Value);
         if (soundEntity != null)
         {
             soundEntity.Stop();

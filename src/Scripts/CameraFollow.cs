@@ -119,6 +119,7 @@ namespace Scripts
                 yield return null;
             }
 
+            EventsManager.TriggerStartFall();
             StartCoroutine(FollowPlayer());
         }
 

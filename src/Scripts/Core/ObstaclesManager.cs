@@ -35,6 +35,7 @@ namespace Scripts.Core
             }
 
             EventsManager.GameRestart += OnGameRestart;
+            EventsManager.OnRevive += OnRevive;
         }
 
         private void Start()
@@ -58,6 +59,7 @@ namespace Scripts.Core
         private void OnDestroy()
         {
             EventsManager.GameRestart -= OnGameRestart;
+            EventsManager.OnRevive -= OnRevive;
         }
 
         private void OnRevive()

@@ -14,10 +14,10 @@ namespace Scripts.Gui
         private int totalDistanceLabelsCount;
         private PlayerController playerController;
         /// <summary>
-        /// The section after the semicolon is used for zero, so zero shows as "0m" and not as an
-        /// empty string.
+        /// Sections for positive, negative and zero values: the falling distance is negative and
+        /// shows without its sign, and zero shows as "0m" and not as an empty string.
         /// </summary>
-        private const string DistanceFormat = "##;0m";
+        private const string DistanceFormat = "##;0m;0m";
         private float currentBestDistance;
         private Coroutine updateDistanceRoutine;
         private readonly WaitForSeconds updateDelay = new WaitForSeconds(0.25f);

@@ -31,12 +31,11 @@ namespace Scripts.Obstacles
 
         private void OnTriggerEnter2D(Collider2D collision)
         {
-            if (collision.CompareTag("Player"))
+            // A hidden coin has been collected already and does not count again.
+            if (collision.CompareTag("Player") && spriteRenderer.enabled)
             {
                 EventsManager.TriggerCoinCollected(_transform.position);
                 SoundManager.Play("CoinCollected");
-                // Only the sprite is disabled; the collider stays active, so a hidden coin can
-                // still fire this trigger and count again.
                 Hide(true);
             }
         }

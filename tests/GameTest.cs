@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Example;
+using GooglePlayGames;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.Purchasing;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Each test plays in its own save folder, on a program started afresh: the engine is cleared
+    /// and the game's static fields are back to their first values.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        private static readonly Dictionary<FieldInfo, object> s_firstValues = typeof(Scripts.Core.GameManager).Assembly.GetTypes()
+            .Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral && !f.IsInitOnly)
+            .ToDictionary(f => f, f => f.GetValue(null));
+
+        protected readonly StringWriter output = new StringWriter();
+        protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            Console.SetOut(output);
+            UnityPurchasing.Bought.Clear();
+            Analytics.Events.Clear();
+            LocalNotification.Notifications.Clear();
+        }
+
+        /// <summary>
+        /// Starts the program anew on the same save folder.
+        /// </summary>
+        protected GameScene NewScene()
+        {
+            EngineLoop.Clear();
+            foreach (KeyValuePair<FieldInfo, object> first in s_firstValues)
+            {
+                first.Key.SetValue(null, first.Value);
+            }
+            PlayGamesPlatform.Reset();
+            UnityEngine.Random.InitState(7);
+            Application.persistentDataPath = saveFolder;
+            return GameScene.Build();
+        }
+
+        protected static void Quit(GameScene scene)
+        {
+            scene.Command("quit");
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Clear();
+            Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            if (Directory.Exists(saveFolder))
+            {
+                Directory.Delete(saveFolder, true);
+            }
+        }
+    }
+}
