@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Example;
+using Scripts.Core;
+using Scripts.Obstacles;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Analytics;
@@ -53,9 +55,57 @@ namespace Tests
             return GameScene.Build();
         }
 
+        protected string Printed
+        {
+            get { return output.ToString(); }
+        }
+
+        protected static PlayerController Player
+        {
+            get { return UnityEngine.Object.FindObjectOfType<PlayerController>(); }
+        }
+
+        protected static GUIController.WindowType Window
+        {
+            get { return GUIController.Instance.m_currentWindowType; }
+        }
+
         protected static void Quit(GameScene scene)
         {
             scene.Command("quit");
+        }
+
+        /// <summary>
+        /// Steps frames until the condition holds, for at most that much time.
+        /// </summary>
+        protected static void StepUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds && !done(); t += EngineLoop.FrameStep)
+            {
+                EngineLoop.Step();
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// Clicks Play and steps until the player has appeared and falls.
+        /// </summary>
+        protected static void StartFall(GameScene scene)
+        {
+            scene.Command("click Play");
+            SpriteRenderer skin = Player.GetComponentInChildren<SpriteRenderer>();
+            StepUntil(() => skin.enabled && skin.color.a == 1f, 3f);
+        }
+
+        /// <summary>
+        /// Moves the falling player onto a patrolling obstacle and lets the crash play out until a
+        /// game over window has faded in.
+        /// </summary>
+        protected static void Crash()
+        {
+            Player.transform.position = UnityEngine.Object.FindObjectOfType<KillOnCollision>().transform.position;
+            StepUntil(() => Window == GUIController.WindowType.GameOver || Window == GUIController.WindowType.GameOverRecord, 5f);
+            EngineLoop.Run(0.6f);
         }
 
         public void Dispose()
