@@ -40,9 +40,9 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts the program anew on the same save folder.
+        /// Starts the program anew on the same save folder; beforeStart sets up the outside services.
         /// </summary>
-        protected GameScene NewScene()
+        protected GameScene NewScene(Action beforeStart = null)
         {
             EngineLoop.Clear();
             foreach (KeyValuePair<FieldInfo, object> first in s_firstValues)
@@ -52,6 +52,7 @@ namespace Tests
             PlayGamesPlatform.Reset();
             UnityEngine.Random.InitState(7);
             Application.persistentDataPath = saveFolder;
+            beforeStart?.Invoke();
             return GameScene.Build();
         }
 
