@@ -158,6 +158,11 @@ namespace Example
             Add<CameraFollow>(camera, "fovCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)),
                 "fovSpeed", 2f, "observFovValue", 3f, "playerYoffset", -2f);
 
+            // The background wakes before the player, so its restart handler runs first.
+            GameObject background = Obj("Background", null, 0, 0, 10);
+            Add<BackgroundController>(background, "bgSettings", Resources.Load<BgSettingsSO>("Background/BgSettings"),
+                "bgRenderer", Add<SpriteRenderer>(background));
+
             GameObject player = Obj("Player");
             player.tag = "Player";
             GameObject skin = Obj("Skin", player.transform);
@@ -168,10 +173,6 @@ namespace Example
             Add<TrailRenderer>(player);
             var playerController = Add<PlayerController>(player, "fallSpeed", 5f, "increaseSpeedStep", 1f,
                 "inputSens", 10f, "invincibleDuration", 0.5f, "tomSpriteRenderer", skinRenderer);
-
-            GameObject background = Obj("Background", null, 0, 0, 10);
-            Add<BackgroundController>(background, "bgSettings", Resources.Load<BgSettingsSO>("Background/BgSettings"),
-                "bgRenderer", Add<SpriteRenderer>(background));
 
             var helpers = new List<ObstaclesPool.ObstacleHelper>();
             foreach (Themes theme in Enum.GetValues(typeof(Themes)))

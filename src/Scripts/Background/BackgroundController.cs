@@ -92,15 +92,19 @@ namespace Scripts.Background
         }
 
         /// <summary>
-        /// Goes back to the first entry without raising a theme change, which would speed up the
-        /// fall that the restart has just reset.
+        /// Goes back to the first entry and its theme. This runs before the player's own restart,
+        /// which then resets the speed that the theme change raised.
         /// </summary>
         void OnGameRestart()
         {
             running = false;
-            currentIndex = 0;
             activeTime = 0f;
-            ShowBackground();
+            if (currentIndex != 0)
+            {
+                currentIndex = 0;
+                ShowBackground();
+                obstaclesPool.OnThemeChanged(bgSettings.bgSettingsData[currentIndex].type);
+            }
         }
         #endregion
     }
