@@ -20,7 +20,6 @@ public class GameOverRecordMenu : BaseGUIWindow
     {
         m_screenshot = GetComponentInChildren<RawImage>();
         _screenshooter = Singleton<Screenshooter>.Instance;
-        m_alreadyUse = false;
     }
 
     void Start()
