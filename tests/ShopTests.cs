@@ -114,11 +114,11 @@ namespace Tests
         public void Gacha_SpinsOnlyTwelveHoursAfterTheLastSpinAndGivesTheCoinsShown()
         {
             var scene = NewScene();
-            GachaMenu.LastSpinDateLoaded(DateTime.Now.AddHours(-1));
+            GachaMenu.LastSpinDateLoaded(DateTime.Now.AddHours(-11));
             scene.Command("click Gacha");
             scene.Command("click Spin");
             scene.Command("wait 7");
-            Assert.Matches(@"^\[Gacha\] coins 0 \| best - \| skin Skin1 \| gacha 10:59:5\d$", scene.Status());
+            Assert.Matches(@"^\[Gacha\] coins 0 \| best - \| skin Skin1 \| gacha 00:59:5\d$", scene.Status());
             Assert.Equal(0f, WheelAngle(scene));
             scene.Command("click Back");
 
