@@ -1,5 +1,5 @@
 // Stand-in for the Appodeal ads SDK: an ad type is loaded once initialised, and a shown video
-// answers its listener at once. State is static, so tests can inspect and reset it.
+// answers its listener at once. State is static, so tests can inspect it.
 using System;
 using UnityEngine;
 
@@ -86,16 +86,6 @@ namespace AppodealAds.Unity.Android
                 m_initialised |= adType;
             }
             m_unloaded = loaded ? m_unloaded & ~adType : m_unloaded | adType;
-        }
-
-        /// <summary>Test hook: nothing initialised, no listeners, no banner.</summary>
-        public static void Reset()
-        {
-            m_initialised = m_unloaded = 0;
-            m_rewarded = null;
-            m_banner = null;
-            m_skippable = null;
-            BannerShown = false;
         }
 
         public void disableLocationPermissionCheck() { } // no permission is asked

@@ -8,8 +8,8 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PaymentDeclined, ProductUnavailable }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
     public interface IStoreListener
     {
@@ -95,13 +95,6 @@ namespace UnityEngine.Purchasing
         /// <summary>Receipts of the products on record as bought, by product id.</summary>
         public static readonly Dictionary<string, string> Bought = new Dictionary<string, string>();
 
-        /// <summary>Test hook: no approval, nothing bought.</summary>
-        public static void Reset()
-        {
-            approvePurchases = false;
-            Bought.Clear();
-        }
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store(listener, builder.products);
@@ -135,16 +128,11 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(string productId)
             {
-                Product product;
-                if (!m_products.TryGetValue(productId ?? "", out product))
-                {
-                    var unknown = new Product(new ProductDefinition { id = productId, storeSpecificId = productId });
-                    Fail(unknown, "unknown product", PurchaseFailureReason.ProductUnavailable);
-                    return;
-                }
+                Product product = m_products[productId];
                 if (!approvePurchases)
                 {
-                    Fail(product, "unpaid", PurchaseFailureReason.PaymentDeclined);
+                    Console.WriteLine("[store] purchase {0} failed: unpaid", productId);
+                    Call(() => m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
                     return;
                 }
                 product.receipt = string.Format("{{\"Store\":\"{0}\",\"TransactionID\":\"{1}\",\"ProductID\":\"{2}\"}}",
@@ -152,12 +140,6 @@ namespace UnityEngine.Purchasing
                 Bought[productId] = product.receipt;
                 Console.WriteLine("[store] purchase {0} bought", productId);
                 Call(() => m_listener.ProcessPurchase(new PurchaseEventArgs(product)));
-            }
-
-            private void Fail(Product product, string why, PurchaseFailureReason reason)
-            {
-                Console.WriteLine("[store] purchase {0} failed: {1}", product.definition.id, why);
-                Call(() => m_listener.OnPurchaseFailed(product, reason));
             }
 
             /// <summary>Processes each configured product on record as bought, then answers true.</summary>
