@@ -3,7 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, InvalidData }
+    public enum AnalyticsResult
+    {
+        Ok,
+        InvalidData
+    }
 
     /// <summary>One custom event as it was sent.</summary>
     public class SentEvent

@@ -2,5 +2,7 @@
 // compiles.
 namespace Com.Google.Android.Gms.Common.Api
 {
-    public class Status { }
+    public class Status
+    {
+    }
 }

@@ -32,7 +32,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-    public enum TimeScope { Today, Week, AllTime }
+    public enum TimeScope
+    {
+        Today,
+        Week,
+        AllTime
+    }
 
     public interface ILocalUser
     {
@@ -161,7 +166,9 @@ namespace UnityEngine.SocialPlatforms
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
     /// <summary>Only so the namespace exists; nothing uses it.</summary>
-    public class GameCenterPlatform { }
+    public class GameCenterPlatform
+    {
+    }
 }
 
 namespace GooglePlayGames
