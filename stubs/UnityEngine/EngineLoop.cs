@@ -267,10 +267,6 @@ namespace UnityEngine
 
         private static bool IsReady(Coroutine routine)
         {
-            if (routine.m_waitFor != null && !routine.m_waitFor.m_done)
-            {
-                return false;
-            }
             return Time.frameCount >= routine.m_frame
                 && (routine.m_realtime ? Time.unscaledTime : Time.time) >= routine.m_until;
         }
@@ -296,7 +292,6 @@ namespace UnityEngine
             routine.m_frame = Time.frameCount + 1;
             routine.m_until = 0;
             routine.m_realtime = false;
-            routine.m_waitFor = current as Coroutine;
             if (current is WaitForSeconds)
             {
                 routine.m_until = Time.time + ((WaitForSeconds)current).m_seconds;

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -326,11 +325,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_enabled && gameObject.activeInHierarchy; }
-        }
     }
 
     /// <summary>
@@ -415,7 +409,6 @@ namespace UnityEngine
         internal float m_until;
         internal bool m_realtime;
         internal bool m_endOfFrame;
-        internal Coroutine m_waitFor;
     }
 
     #region Editor attributes, without behaviour
