@@ -1,5 +1,6 @@
 using System.Linq;
 using GooglePlayGames;
+using Scripts.Common;
 using Scripts.Core;
 using Scripts.Obstacles;
 using UnityEngine;
@@ -161,6 +162,34 @@ namespace Tests
             StartFall(scene);
             Crash();
             Assert.True(scene.Click("Revive"));
+        }
+
+        /// <summary>
+        /// A chunk that comes out of the pool for the first time wakes its coins in the step that
+        /// brings it in; a crash in that same step is counted once and the revive goes on.
+        /// </summary>
+        [Fact]
+        public void Revive_AfterACrashInTheStepThatBringsAChunkInForTheFirstTime()
+        {
+            var scene = NewScene();
+            StartFall(scene);
+            scene.Command("wait 2");
+            var chunk0 = scene.Find("Chunk0").GetComponent<ObstaclesGroupController>();
+            while (!scene.Find("Chunk2").activeSelf)
+            {
+                Object.FindObjectOfType<ObstaclesManager>().OnObstaclesOutOfView(chunk0);
+            }
+            EventsManager.TriggerCollisionWithObstacle();
+            EngineLoop.Run(0.3f);
+            EventsManager.TriggerCollisionWithObstacle();
+            StepUntil(() => Window == GUIController.WindowType.GameOverRecord, 5f);
+            EngineLoop.Run(0.6f);
+
+            scene.Command("click Revive");
+            scene.Command("wait 3");
+            Assert.Single(Printed.Split('\n'), line => line.StartsWith("[sound] Hit"));
+            Assert.Equal(GUIController.WindowType.Gameplay, Window);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         private static float TopActiveChunkY(Example.GameScene scene)

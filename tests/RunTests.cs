@@ -165,7 +165,6 @@ namespace Tests
             scene.Command("click Restart");
             Assert.Equal("Sky", background.sprite.name);
             Assert.Equal(5f, Player.GetCurrentSpeed());
-            // As the job says; fails for now: ObstaclesPool keeps the theme it had before the restart.
             Assert.All(Saws(scene), s => Assert.Equal("SawTheme1(Clone)", s.name));
         }
 

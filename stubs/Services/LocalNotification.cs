@@ -11,7 +11,6 @@ public static class LocalNotification
     {
         public long Delay;
         public long Timeout;
-        public string Title;
         public string Message;
     }
 
@@ -22,7 +21,7 @@ public static class LocalNotification
     public static void SendRepeatingNotification(int id, long delay, long timeout, string title, string message,
         Color bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
     {
-        Notifications[id] = new Scheduled { Delay = delay, Timeout = timeout, Title = title, Message = message };
+        Notifications[id] = new Scheduled { Delay = delay, Timeout = timeout, Message = message };
         Console.WriteLine("[notification] {0} in {1} s, every {2} s: {3}", id, delay, timeout, message);
     }
 

@@ -163,12 +163,9 @@ namespace UnityEngine.SocialPlatforms
     }
 }
 
+// Only so the namespace exists; nothing uses it.
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
-    /// <summary>Only so the namespace exists; nothing uses it.</summary>
-    public class GameCenterPlatform
-    {
-    }
 }
 
 namespace GooglePlayGames

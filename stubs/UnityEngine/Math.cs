@@ -35,11 +35,6 @@ namespace UnityEngine
         {
             return (int)Math.Round(value, MidpointRounding.ToEven);
         }
-
-        public static float Sqrt(float value)
-        {
-            return (float)Math.Sqrt(value);
-        }
     }
 
     public struct Vector2
@@ -71,11 +66,6 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d)
         {
             return new Vector2(a.x * d, a.y * d);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F1}, {1:F1})", x, y);
         }
     }
 

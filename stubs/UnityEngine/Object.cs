@@ -72,11 +72,6 @@ namespace UnityEngine
             return (T)EngineLoop.Clone(original, parent);
         }
 
-        public static void Destroy(Object obj)
-        {
-            EngineLoop.Destroy(obj);
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             EngineLoop.Destroy(obj);
@@ -124,11 +119,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return m_transform; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -269,12 +259,6 @@ namespace UnityEngine
             set { m_gameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return m_gameObject.tag; }
-            set { m_gameObject.tag = value; }
-        }
-
         internal override bool IsAlive
         {
             get { return !m_destroyed && !m_gameObject.m_destroyed; }
@@ -356,14 +340,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A data asset, loaded from Resources or made with CreateInstance.
+    /// A data asset, loaded from Resources.
     /// </summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)Activator.CreateInstance(typeof(T), true);
-        }
     }
 
     /// <summary>

@@ -48,14 +48,9 @@ namespace UnityEngine.UI
     }
 }
 
+// Nothing in this namespace is called; it exists so that its using compiles.
 namespace UnityEngine.UI.Extensions
 {
-    /// <summary>
-    /// Nothing in this namespace is called; it exists so that its using compiles.
-    /// </summary>
-    internal static class Placeholder
-    {
-    }
 }
 
 namespace UnityEngine.Events

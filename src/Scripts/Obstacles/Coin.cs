@@ -23,7 +23,7 @@ namespace Scripts.Obstacles
 
         #region Unity Methods
 
-        private void Start()
+        private void Awake()
         {
             spriteRenderer = GetComponent<SpriteRenderer>();
             _transform = transform;
