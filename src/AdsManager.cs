@@ -14,6 +14,7 @@ public class AdsManager : Singleton<AdsManager>, IBannerAdListener, IRewardedVid
     private Action m_rewardedVideoCallback;
 
     private bool m_needInvokeCallback;
+    private bool m_rewardedVideoFinished;
     private GUIController guiController;
 
     private float m_noMuteVolume;
@@ -43,7 +44,9 @@ public class AdsManager : Singleton<AdsManager>, IBannerAdListener, IRewardedVid
     /// </summary>
     public bool ShowRewardVideo(Action callback)
     {
-        if (m_rewardedVideoCallback == null)
+        // As with skippable videos, nothing is shown or muted without a loaded video, whose close
+        // would bring the sound back and free the callback.
+        if (m_rewardedVideoCallback == null && RewardVideoLoaded())
         {
             m_rewardedVideoCallback = callback;
             AppodealAds.Unity.Api.Appodeal.show(AppodealAds.Unity.Api.Appodeal.REWARDED_VIDEO);
@@ -76,11 +79,16 @@ public class AdsManager : Singleton<AdsManager>, IBannerAdListener, IRewardedVid
     {
         if(m_needInvokeCallback)
         {
-            m_rewardedVideoCallback();
+            // Only a video watched to its end earns the reward.
+            if (m_rewardedVideoFinished)
+            {
+                m_rewardedVideoCallback();
+            }
             AudioListener.volume = m_noMuteVolume;
             // Cleared only after invoking, so ShowRewardVideo stays locked until the reward has
             // been handed out.
             m_rewardedVideoCallback = null;
+            m_rewardedVideoFinished = false;
             m_needInvokeCallback = false;
         }
 
@@ -109,8 +117,8 @@ public class AdsManager : Singleton<AdsManager>, IBannerAdListener, IRewardedVid
     }
 
     /// <summary>
-    /// The reward is granted on close, not on finish, so it arrives once the player is back in the
-    /// game.
+    /// The reward of a finished video is granted on close, not on finish, so it arrives once the
+    /// player is back in the game.
     /// </summary>
     public void onRewardedVideoClosed()
     {
@@ -119,6 +127,7 @@ public class AdsManager : Singleton<AdsManager>, IBannerAdListener, IRewardedVid
 
     public void onRewardedVideoFinished(int amount, string name)
     {
+        m_rewardedVideoFinished = true;
         EventsManager.RewardVideoFinish();
     }
 

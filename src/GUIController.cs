@@ -285,15 +285,15 @@ public class GUIController : Singleton<GUIController>
     }
 
     /// <summary>
-    /// Lerp clamps at 1, so the loop ends after 2 s. For example, 1 s in, a fade from 0 sits at
-    /// 0.5.
+    /// Lerp clamps at 1, so the loop ends after 2 s, in unscaled time as the window fades. For
+    /// example, 1 s in, a fade from 0 sits at 0.5.
     /// </summary>
     private IEnumerator Mute(float current, float target)
     {
-        float time = Time.time;
+        float time = Time.unscaledTime;
         while (target != AudioListener.volume)
         {
-            AudioListener.volume = Mathf.Lerp(current, target, (Time.time - time) * 0.5f);
+            AudioListener.volume = Mathf.Lerp(current, target, (Time.unscaledTime - time) * 0.5f);
             yield return null;
         }
     }

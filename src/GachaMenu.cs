@@ -105,6 +105,13 @@ public class GachaMenu : BaseGUIWindow
         {
             // Days are not shown. For example, a last spin 10 h 15 m ago displays 01:45:00.
             TimeSpan remainingTime = m_cooldown - (DateTime.Now - m_lastSpinTime);
+            // The wheel unlocks once the cooldown runs out while the window is open.
+            if (remainingTime <= TimeSpan.Zero)
+            {
+                canSpin = true;
+                m_animator.SetTrigger("Enable");
+                m_cooldownText.gameObject.SetActive(false);
+            }
             m_cooldownText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", remainingTime.Hours, remainingTime.Minutes, remainingTime.Seconds);
         }
     }

@@ -19,6 +19,11 @@ public class GameOverAds : MonoBehaviour {
         GUIController.OnWindowChanged += OnGameOver;
     }
 
+    void OnDestroy()
+    {
+        GUIController.OnWindowChanged -= OnGameOver;
+    }
+
 
     private void OnGameOver(GUIController.WindowType type)
     {

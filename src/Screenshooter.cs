@@ -41,6 +41,11 @@ public class Screenshooter : Singleton<Screenshooter>
         yield return new WaitForSeconds(0.8f);
         yield return new WaitForEndOfFrame();
 
+        // The last screenshot's texture is freed before a new one takes its place.
+        if (texture != null)
+        {
+            Destroy(texture);
+        }
         texture = CaptureScreenshot();
     }
 

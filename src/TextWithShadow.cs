@@ -21,7 +21,11 @@ public class TextWithShadow : Text
         set
         {
             base.text = value;
-            m_text._text = value;
+            // The shadow itself, or a text whose shadow was never added, has no shadow to update.
+            if (m_text != null)
+            {
+                m_text._text = value;
+            }
         }
     }
 

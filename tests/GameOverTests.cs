@@ -121,7 +121,9 @@ namespace Tests
             Crash();
             float distance = Player.distance;
             float topChunk = TopActiveChunkY(scene);
-            Assert.NotNull(Object.FindObjectOfType<FallingObstacle>());
+            Texture2D screenshot = Screenshooter.Instance.texture;
+            FallingObstacle rock = Object.FindObjectOfType<FallingObstacle>();
+            Assert.NotNull(rock);
 
             scene.Command("click Revive");
             Assert.Contains("[ads] rewarded video", Printed);
@@ -137,8 +139,17 @@ namespace Tests
             Assert.False(PlayerController.invincible);
             Assert.Equal(1f, skin.color.a);
 
+            // The rock cleared by the revive comes back from the pool with its full ten seconds.
+            Assert.False(rock.gameObject.activeSelf);
+            PlayerController.invincible = true;
+            StepUntil(() => rock.gameObject.activeSelf, 2f);
+            EngineLoop.Run(9.9f);
+            Assert.True(rock.gameObject.activeSelf);
+            PlayerController.invincible = false;
+
             Crash();
             Assert.False(scene.Click("Revive"));
+            Assert.True(screenshot == null);
         }
 
         /// <summary>

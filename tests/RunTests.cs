@@ -21,10 +21,19 @@ namespace Tests
             EngineLoop.Step();
             Assert.Equal(GUIController.WindowType.Gameplay, Window);
             Assert.Equal("0m", scene.distanceLabel.text);
+            // Set on the shadow itself, a text has no shadow of its own to update.
+            scene.Find("Shadow").GetComponent<TextWithShadow>().text = "0m";
 
             // The camera zooms in (to 5.1: the loop stops one step short of 5), then moves onto the
-            // player, and only then does the player appear.
-            StepUntil(() => camera.orthographicSize < 5.2f, 1f);
+            // player, and only then does the player appear. Meanwhile the game track only rises.
+            AudioSource gameMusic = scene.Find("GameMusic").GetComponent<AudioSource>();
+            float volume = 0f;
+            StepUntil(() =>
+            {
+                Assert.True(gameMusic.volume >= volume);
+                volume = gameMusic.volume;
+                return camera.orthographicSize < 5.2f;
+            }, 1f);
             Assert.False(skin.enabled);
             StepUntil(() => skin.enabled, 1.5f);
             Assert.Equal(Player.transform.position.y - 2f, camera.transform.position.y, 2);

@@ -43,6 +43,19 @@ namespace Tests
             AndroidAppodealClient.SetLoaded(Appodeal.REWARDED_VIDEO, true);
             scene.Command("click Shop");
             Assert.Equal(1f, scene.Find("MoreCoins").GetComponent<CanvasGroup>().alpha);
+
+            // A video gone by the time of the click, or closed before its end, gives nothing and
+            // leaves the sound on.
+            AndroidAppodealClient.SetLoaded(Appodeal.REWARDED_VIDEO, false);
+            scene.Command("click MoreCoins");
+            AndroidAppodealClient.SetLoaded(Appodeal.REWARDED_VIDEO, true);
+            AndroidAppodealClient.CloseBeforeEnd = true;
+            scene.Command("click MoreCoins");
+            scene.Command("wait 0.1");
+            Assert.Equal("0", scene.coinsLabel.text);
+            Assert.Equal(1f, AudioListener.volume);
+
+            AndroidAppodealClient.CloseBeforeEnd = false;
             scene.Command("click MoreCoins");
             scene.Command("wait 0.1");
             Assert.Contains("[ads] rewarded video", Printed);

@@ -1,5 +1,6 @@
 // Stand-in for the Appodeal ads SDK: an ad type is loaded once initialised, and a shown video
-// answers its listener at once. State is static, so tests can inspect it.
+// answers its listener at once (a test may have rewarded videos closed before their end). State
+// is static, so tests can inspect it.
 using System;
 using UnityEngine;
 
@@ -77,6 +78,9 @@ namespace AppodealAds.Unity.Android
         /// <summary>True while the banner is on screen.</summary>
         public static bool BannerShown { get; private set; }
 
+        /// <summary>Test hook: the player closes rewarded videos before their end.</summary>
+        public static bool CloseBeforeEnd;
+
         /// <summary>Test hook: marks ad types loaded (initialising them) or not loaded.</summary>
         public static void SetLoaded(int adType, bool loaded)
         {
@@ -115,7 +119,10 @@ namespace AppodealAds.Unity.Android
             if (rewarded)
             {
                 Call(m_rewarded, l => l.onRewardedVideoShown());
-                Call(m_rewarded, l => l.onRewardedVideoFinished(1, "reward"));
+                if (!CloseBeforeEnd)
+                {
+                    Call(m_rewarded, l => l.onRewardedVideoFinished(1, "reward"));
+                }
                 Call(m_rewarded, l => l.onRewardedVideoClosed());
             }
             bool skippable = Shows(adTypes, Appodeal.SKIPPABLE_VIDEO, "skippable video");

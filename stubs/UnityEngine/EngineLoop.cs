@@ -456,7 +456,12 @@ namespace UnityEngine
                 go.transform.SetParent(null, false);
                 return;
             }
-            var component = (Component)obj;
+            var component = obj as Component;
+            if (component == null)
+            {
+                obj.m_destroyed = true;
+                return;
+            }
             var script = component as MonoBehaviour;
             if (script != null)
             {

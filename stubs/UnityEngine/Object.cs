@@ -72,6 +72,11 @@ namespace UnityEngine
             return (T)EngineLoop.Clone(original, parent);
         }
 
+        public static void Destroy(Object obj)
+        {
+            EngineLoop.Destroy(obj);
+        }
+
         public static void DestroyImmediate(Object obj)
         {
             EngineLoop.Destroy(obj);

@@ -52,6 +52,8 @@ namespace Scripts.Obstacles
 
         void OnEnable()
         {
+            // A pooled instance, recycled early on revive, starts its time afresh.
+            fallingTimeElapsed = 0f;
             RefreshFallSpeed();
             EventsManager.OnRevive += OnRevive;
         }

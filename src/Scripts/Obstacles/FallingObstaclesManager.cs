@@ -40,9 +40,9 @@ namespace Scripts.Obstacles
         {
             playerController = FindObjectOfType<PlayerController>();
 			playerPosition = playerController.transform;
-			// Only the y offset is used; x is 0 and z is the player's depth, so the sum lands
-			// directly above the player.
-			throwFrom = new Vector3(0, upOffset, playerPosition.position.z);
+			// Only the y offset is used; x and z are 0, so the sum lands directly above the player,
+			// at its depth.
+			throwFrom = new Vector3(0, upOffset, 0);
 
             obstaclesPool = Singleton<ObstaclesPool>.Instance;
 

@@ -67,7 +67,10 @@ namespace Scripts.Sound
             StartCoroutine(Crossfade(menu));
             if (!menu)
             {
-                ChangeGameplayTrack();
+                // The next game track starts under the crossfade alone, which brings it up to the
+                // loudness carried over.
+                gameBgSource.clip = GetNextBGClip();
+                gameBgSource.Play();
             }
         }
 
@@ -157,9 +160,9 @@ namespace Scripts.Sound
                 menuBgSource.volume = Mathf.Lerp(startValue, newValue, i);
                 yield return null;
 
-                // Scaled time: with timeScale 0 this fade never ends; otherwise it takes about
-                // half a second.
-                i += Time.deltaTime * 2;
+                // Unscaled time, as in the other fades: it takes about half a second, also while
+                // timeScale is 0.
+                i += Time.unscaledDeltaTime * 2;
             }
 
             menuBgSource.volume = newValue;
