@@ -64,6 +64,6 @@ public class GameOverRecordMenu : BaseGUIWindow
             throw new System.Exception("GameManger null!");
         }
 
-        var res = _adsManager.ShowRewardVideo(new System.Action(_gameManger.Revive));
+        _adsManager.ShowRewardVideo(_gameManger.Revive);
     }
 }
