@@ -24,7 +24,7 @@ public class GachaMenu : BaseGUIWindow
     private bool spinning = false;
 
     private float anglePerItem;
-    private int randomTime;
+    private int spinTime;
     private int itemNumber;
 
     private Coroutine spinigCoroutine;
@@ -74,9 +74,8 @@ public class GachaMenu : BaseGUIWindow
         {
             _backgroundSoundController.MenuBgVolume = 0.2f;
             m_circle.transform.eulerAngles = Vector3.zero;
-            // Elapsed time since the last spin, not remaining time.
-            TimeSpan remainingTime = DateTime.Now - m_lastSpinTime;
-            Debug.Log(remainingTime);
+            TimeSpan elapsedTime = DateTime.Now - m_lastSpinTime;
+            Debug.Log(elapsedTime);
             if (DateTime.Now - m_lastSpinTime >= m_cooldown)
             {
                 canSpin = true;
@@ -130,13 +129,13 @@ public class GachaMenu : BaseGUIWindow
         this.spinning = false;
         // Float division: 7 prizes give 51.43 degrees a piece.
         this.anglePerItem = 360f / pieces;
-        this.randomTime = 5;
+        this.spinTime = 5;
 
         itemNumber = GetRandomPrizeIndex();
-        // randomTime / 2 is integer 2. For 8 prizes and index 3, that gives 720 + 3 * 45 = 855
+        // spinTime / 2 is integer 2. For 8 prizes and index 3, that gives 720 + 3 * 45 = 855
         // degrees.
-        float maxAngle = 360 * (this.randomTime / 2) + itemNumber * this.anglePerItem;
-        StartCoroutine(SpinTheWheel(this.randomTime, maxAngle));
+        float maxAngle = 360 * (this.spinTime / 2) + itemNumber * this.anglePerItem;
+        StartCoroutine(SpinTheWheel(this.spinTime, maxAngle));
     }
 
     IEnumerator SpinTheWheel(float time, float maxAngle)
@@ -175,7 +174,7 @@ public class GachaMenu : BaseGUIWindow
         ShowPrize(prize);
     }
 
-    private void EarnPrice()
+    private void EarnPrize()
     {
         GachaPrize prize = m_prizes[itemNumber];
         PrizeEarned(prize);
@@ -223,7 +222,7 @@ public class GachaMenu : BaseGUIWindow
             default:
                 break;
         }
-        EarnPrice();
+        EarnPrize();
         m_particles.Emit(30);
     }
 

@@ -248,18 +248,18 @@ namespace Scripts.Core
         {
             // Определяем расстояние в проекции на Ox и Oy
             Vector3 toTarget = target - origin;
-            Vector3 toTargetXY = toTarget;
-            toTargetXY.y = 0;
+            Vector3 toTargetXZ = toTarget;
+            toTargetXZ.y = 0;
 
             float Sy = toTarget.y;
-            float Sxz = toTargetXY.magnitude;
+            float Sxz = toTargetXZ.magnitude;
 
             float Vxz = Sxz / timeToTarget;
             // Comes from the formula s = v*t - g*t²/2; the 3D Physics gravity value is used even
             // though the body is 2D.
             float Vy =  (Sy / timeToTarget + 0.5f * Physics.gravity.magnitude * timeToTarget); 
 
-            Vector3 result = toTargetXY.normalized;        
+            Vector3 result = toTargetXZ.normalized;        
             result *= Vxz;
             result.y = Vy;
 

@@ -27,7 +27,7 @@ namespace Scripts.Obstacles
 
         private PlayerController playerController;
 
-		private Transform playerPosition;
+		private Transform playerTransform;
 
 		private Coroutine throwObstaclesCoroutine;
 
@@ -39,7 +39,7 @@ namespace Scripts.Obstacles
         void Start()
         {
             playerController = FindObjectOfType<PlayerController>();
-			playerPosition = playerController.transform;
+			playerTransform = playerController.transform;
 			// Only the y offset is used; x and z are 0, so the sum lands directly above the player,
 			// at its depth.
 			throwFrom = new Vector3(0, upOffset, 0);
@@ -90,7 +90,7 @@ namespace Scripts.Obstacles
 			{
 				// Random.Range with floats includes both ends; minDelay must not exceed maxDelay.
 				yield return new WaitForSeconds(Random.Range(minDelay, maxDelay));
-				obstaclesPool.SpawnVerticalObstacle(playerPosition.position + throwFrom);
+				obstaclesPool.SpawnVerticalObstacle(playerTransform.position + throwFrom);
 			}
 		}
         #endregion

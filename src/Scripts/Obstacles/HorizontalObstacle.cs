@@ -28,7 +28,7 @@ namespace Scripts.Obstacles
         private Vector3 defaultScale;
         private Vector3 mirrorScale;
 
-        private float distancePassed;
+        private float remainingDistance;
 
         private Vector3 moveDirection;
         private Vector3 heading;
@@ -53,9 +53,8 @@ namespace Scripts.Obstacles
             if (mirrored) //Зеркалим препятствие полета
             {
                 heading = patrolPoint.position - transform.position;
-                // distancePassed holds the distance still to travel before the direction flips.
-                distancePassed = heading.magnitude;
-                moveDirection = heading / distancePassed;
+                remainingDistance = heading.magnitude;
+                moveDirection = heading / remainingDistance;
             }
         }
 
@@ -143,12 +142,12 @@ namespace Scripts.Obstacles
 
 			// Once the remaining distance drops below zero, aim at the opposite end; overshoot is
 			// not corrected, so each leg can run slightly past its endpoint.
-			if (distancePassed < 0f) //func of direction
+			if (remainingDistance < 0f) //func of direction
 			{
 				heading = (mirrored ? _transform.position : patrolPoint.position) - obstacleInstance.transform.position;
 				mirrored = heading.x < 0;
-				distancePassed = heading.magnitude;
-				moveDirection = heading / distancePassed;
+				remainingDistance = heading.magnitude;
+				moveDirection = heading / remainingDistance;
 				obstacleInstance.transform.localScale = mirrored ? mirrorScale : defaultScale;
 			}
 
@@ -156,7 +155,7 @@ namespace Scripts.Obstacles
             obstaclePosition += moveDelta * moveDirection;
             obstacleInstance.transform.localPosition = obstaclePosition;
 
-			distancePassed -= moveDelta;
+			remainingDistance -= moveDelta;
 		}
 	}
 }

@@ -34,10 +34,10 @@ namespace Scripts.Obstacles
         {
             obstacleHelpersDict = new Dictionary<Themes, ObstacleHelper>(new ThemesTypeComparer());
 
-            foreach (ObstacleHelper bgHelper in obstacleHelpers)
+            foreach (ObstacleHelper obstacleHelper in obstacleHelpers)
             {
                 // Add throws on duplicates, so each theme may appear only once in the list.
-                obstacleHelpersDict.Add(bgHelper.theme, bgHelper);
+                obstacleHelpersDict.Add(obstacleHelper.theme, obstacleHelper);
             }
 
             // currentTheme is still its default value here; a helper for that theme must exist or
