@@ -20,7 +20,7 @@ public class SocialHelper : Singleton<SocialHelper>
 
     void Start()
     {
-        leaderboardId = "YOUR_LEADERBOARD_ID";
+        leaderboardId = GPGSIds.leaderboard_who_will_fall_longer;
         PlayGamesPlatform.DebugLogEnabled = true;
         PlayGamesPlatform.Activate();
         gameManager = Singleton<GameManager>.Instance;
